@@ -248,7 +248,7 @@ namespace SysaZo
         // % float
         else if (cc == '%')
         {
-          return result / 100;
+          return (minus ? -result : result) / 100;
         }
         i++;
       }
