@@ -264,6 +264,7 @@ namespace BizRunner
         /// </summary>
         static public void  EnterElementSpace()
         {   isSingle = true;
+            currentConditionT = null;
             GroupFlag = false;
             layDifference = 0;
             controlTypeCondition = Condition.TrueCondition;

@@ -479,6 +479,29 @@ namespace BizRunner
 					currentDefIndex = 3;
 					break;
 
+				case ACTION.NoControlNameDef:
+				case ACTION.NoControlIdDef:
+				case ACTION.NoControlClassDef:
+					currentDef[1] = currentDef[2] = currentDef[3] = null;
+					currentDefIndex = theAction - ACTION.NoControlNameDef + 1;
+					break;
+				case ACTION.KeyControlNameDef:
+				case ACTION.KeyControlIdDef:
+				case ACTION.KeyControlClassDef:
+					if (keywordBegin != 0)
+					{
+						theKey = theLine.Substring(keywordBegin, cursor - keywordBegin);
+						keywordBegin = 0;
+					}
+					LookUpKeyWord();
+					if (theKeyWord != null)
+					{
+						BizElement.SetControlType(theKeyWord.Id);
+						currentDef[1] = currentDef[2] = currentDef[3] = null;
+						currentDefIndex = theAction - ACTION.KeyControlNameDef + 1;
+					}
+					break;
+
 				case ACTION.UseStrBegin:
 					theStringValue.Clear();
 					theStringValue.Append(theChar);

@@ -215,6 +215,19 @@ namespace BizRunner
         public uint Type;
         public MOUSEKEYBDHARDWAREINPUT Data;
     }
+    /// <summary>
+    /// The input of one IN: a mouse, keyboard or hardware input at the same place.
+    /// </summary>
+    [StructLayout(LayoutKind.Explicit)]
+    internal struct MOUSEKEYBDHARDWAREINPUT
+    {
+        [FieldOffset(0)]
+        public MOUSEINPUT Mouse;
+        [FieldOffset(0)]
+        public KEYBDINPUT Keyboard;
+        [FieldOffset(0)]
+        public HARDWAREINPUT Hardware;
+    }
     public enum MOUSEACTION
     {
         MScrollUp = 0,
