@@ -13,7 +13,7 @@ namespace Tests
   public class Runner : IDisposable
   {
     public static readonly MainWindow window = Start();
-    public readonly Form form = new Form { Text = "Target", Name = "targetForm", Location = new System.Drawing.Point(600, 0) };
+    public readonly Form form = new Form { Text = "Target", Name = "targetForm", StartPosition = FormStartPosition.Manual, Location = new System.Drawing.Point(700, 0) };
 
     static MainWindow Start()
     {

@@ -866,7 +866,7 @@ namespace BizRunner
         }
         static public bool  isFocused (Object  obj)
         {   AutomationElement  theElement =(AutomationElement) obj;
-            return (!(theElement.Current.HasKeyboardFocus));
+            return (theElement.Current.HasKeyboardFocus);
         }
         static public bool  isDisplayed(  Object obj)
         {   AutomationElement  theElement =(AutomationElement) obj;

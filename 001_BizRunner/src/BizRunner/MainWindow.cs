@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Automation;
 using System.Windows.Forms;
+using SysaZo;
 
 namespace BizRunner
 {
@@ -19,6 +22,9 @@ namespace BizRunner
         internal Button runButton = new Button();
         internal TextBox resultBox = new TextBox();
         internal ToolStripStatusLabel statusLabel = new ToolStripStatusLabel();
+        internal ComboBox actionBox = new ComboBox();
+        internal TextBox valueBox = new TextBox();
+        internal Button doButton = new Button();
 
         public MainWindow()
         {
@@ -38,9 +44,20 @@ namespace BizRunner
             resultBox.ReadOnly = true;
             resultBox.ScrollBars = ScrollBars.Vertical;
             resultBox.SetBounds(8, 40, 564, 120);
+            actionBox.Name = "actionBox";
+            actionBox.DropDownStyle = ComboBoxStyle.DropDownList;
+            actionBox.Items.AddRange(Enum.GetValues(typeof(USERACTION)).Cast<object>().ToArray());
+            actionBox.SelectedIndex = 0;
+            actionBox.SetBounds(8, 168, 160, 24);
+            valueBox.Name = "valueBox";
+            valueBox.SetBounds(176, 168, 312, 24);
+            doButton.Name = "doButton";
+            doButton.Text = "Do";
+            doButton.SetBounds(496, 167, 76, 26);
+            doButton.Click += DoAction;
             StatusStrip statusBar = new StatusStrip();
             statusBar.Items.Add(statusLabel);
-            Controls.AddRange(new Control[] { lineBox, runButton, resultBox, statusBar });
+            Controls.AddRange(new Control[] { lineBox, runButton, resultBox, actionBox, valueBox, doButton, statusBar });
         }
 
         public void changeTheStatus(string text)
@@ -61,6 +78,74 @@ namespace BizRunner
             else if (!BizElement.isSingle)
                 resultBox.Text = "A group of " + BizElement.currentElementGroup.Count + " elements; the first:\r\n" + Describe(BizElement.currentElement);
             else resultBox.Text = Describe(BizElement.currentElement);
+        }
+
+        /// <summary>
+        /// Runs the chosen user action on the current element, with the value typed as the action reads it.
+        /// </summary>
+        private void DoAction(object sender, EventArgs e)
+        {
+            USERACTION theAction = (USERACTION)actionBox.SelectedItem;
+            TypeValue(theAction, valueBox.Text);
+            BizVar.SS.value = null;
+            bool done = UserAction.TakeUserActionW(theAction);
+            resultBox.Text = theAction + (done ? " done." : " failed.") + "\r\n" + Show(BizVar.SS.value);
+        }
+
+        /// <summary>
+        /// Sets UserAction.theValue (null for an empty text) and BizVar.dVars[1], [2] as the action reads them.
+        /// </summary>
+        internal static void TypeValue(USERACTION theAction, string text)
+        {
+            UserAction.theValue = null;
+            BizVar.dVars = new BizVar[] { null, new BizVar(), new BizVar() };
+            if (text == "") return;
+            string[] pair = text.Split(',');
+            switch (theAction)
+            {
+                case USERACTION.GetItem:
+                    BizVar.dVars[1].value = BizLib.Parser(pair[0]);
+                    BizVar.dVars[2].value = BizLib.Parser(pair[pair.Length - 1]);
+                    break;
+                case USERACTION.SetScrollPercent:
+                    BizVar.dVars[1].value = (double)BizLib.ParserFloat(pair[0]);
+                    BizVar.dVars[2].value = (double)BizLib.ParserFloat(pair[pair.Length - 1]);
+                    break;
+                case USERACTION.SetValueRange:
+                    UserAction.theValue = BizLib.ParserFloat(text);
+                    break;
+                case USERACTION.Rotate:
+                    UserAction.theValue = (double)BizLib.ParserFloat(text);
+                    break;
+                case USERACTION.GetViewName:
+                case USERACTION.SetCurrentView:
+                case USERACTION.WaitForInputIdle:
+                    UserAction.theValue = BizLib.Parser(text);
+                    break;
+                case USERACTION.SetDock:
+                    UserAction.theValue = Enum.Parse(typeof(DockPosition), text, true);
+                    break;
+                case USERACTION.SetState:
+                    UserAction.theValue = Enum.Parse(typeof(WindowVisualState), text, true);
+                    break;
+                default:
+                    UserAction.theValue = text;
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// An element, a list of elements, a data list (a row a line) or any other value.
+        /// </summary>
+        private static string Show(object value)
+        {
+            if (value is AutomationElement) return Describe((AutomationElement)value);
+            List<AutomationElement> elements = value as List<AutomationElement>;
+            if (elements != null)
+                return "A list of " + elements.Count + " elements:\r\n" + string.Join("\r\n", elements.Select(Describe));
+            List<object[]> rows = value as List<object[]>;
+            if (rows != null) return string.Join("\r\n", rows.Select(row => string.Join(", ", row)));
+            return Convert.ToString(value);
         }
 
         private static string Describe(AutomationElement element)

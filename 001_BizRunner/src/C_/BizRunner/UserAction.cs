@@ -220,7 +220,7 @@ namespace BizRunner
                         WinInput.MouseRightClick(pt3.X, pt3.Y);
                         break;
                     case USERACTION.SetFocus:
-                        if (currElement.Current.HasKeyboardFocus)
+                        if (currElement.Current.IsKeyboardFocusable)
                             currElement.SetFocus();
                         else w.W("The element could not be focused.");
                         break;
