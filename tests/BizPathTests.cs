@@ -136,6 +136,7 @@ namespace Tests
       window.runButton.PerformClick();
       Assert.Contains("Automation id: okButton", window.resultBox.Text);
       Assert.Equal("Done: //^'Target'/button^'OK'", window.statusLabel.Text);
+      Assert.Equal("Window:targetForm :Target :Form", window.elementTree.Nodes[0].Text);
       window.lineBox.Text = "//^'Target'/:*.";
       window.runButton.PerformClick();
       Assert.StartsWith("A group of " + form.Controls.Count + " elements", window.resultBox.Text);

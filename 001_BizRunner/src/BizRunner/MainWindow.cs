@@ -25,6 +25,9 @@ namespace BizRunner
         internal ComboBox actionBox = new ComboBox();
         internal TextBox valueBox = new TextBox();
         internal Button doButton = new Button();
+        internal TreeView elementTree = new TreeView();
+        internal TextBox detailBox = new TextBox();
+        internal Button treeButton = new Button();
 
         public MainWindow()
         {
@@ -55,14 +58,28 @@ namespace BizRunner
             doButton.Text = "Do";
             doButton.SetBounds(496, 167, 76, 26);
             doButton.Click += DoAction;
+            elementTree.Name = "elementTree";
+            elementTree.HideSelection = false;
+            elementTree.SetBounds(8, 200, 280, 226);
+            elementTree.AfterSelect += ShowElement;
+            detailBox.Name = "detailBox";
+            detailBox.Multiline = true;
+            detailBox.ReadOnly = true;
+            detailBox.ScrollBars = ScrollBars.Vertical;
+            detailBox.SetBounds(296, 200, 276, 192);
+            treeButton.Name = "treeButton";
+            treeButton.Text = "Tree";
+            treeButton.SetBounds(496, 400, 76, 26);
+            treeButton.Click += (sender, e) => ShowTree();
             StatusStrip statusBar = new StatusStrip();
             statusBar.Items.Add(statusLabel);
-            Controls.AddRange(new Control[] { lineBox, runButton, resultBox, actionBox, valueBox, doButton, statusBar });
+            Controls.AddRange(new Control[] { lineBox, runButton, resultBox, actionBox, valueBox, doButton,
+                elementTree, detailBox, treeButton, statusBar });
         }
 
         public void changeTheStatus(string text)
         {
-            statusLabel.Text = text;
+            statusLabel.Text = text.Replace("&", "&&");
         }
 
         /// <summary>
@@ -78,6 +95,54 @@ namespace BizRunner
             else if (!BizElement.isSingle)
                 resultBox.Text = "A group of " + BizElement.currentElementGroup.Count + " elements; the first:\r\n" + Describe(BizElement.currentElement);
             else resultBox.Text = Describe(BizElement.currentElement);
+            ShowTree();
+        }
+
+        /// <summary>
+        /// The element tree of the current top window: a node per element, coloured by what the element has.
+        /// </summary>
+        internal void ShowTree()
+        {
+            elementTree.Nodes.Clear();
+            detailBox.Text = "";
+            if (BizElement.currentTopWindow == null) return;
+            ChainElement.currentTopWindow = new ChainElement(BizElement.currentTopWindow);
+            AddNode(elementTree.Nodes, ChainElement.currentTopWindow);
+            elementTree.ExpandAll();
+        }
+
+        private static void AddNode(TreeNodeCollection nodes, ChainElement chained)
+        {
+            MyElementInfo info = new MyElementInfo();
+            info.chainElement = chained;
+            info.theTreeNode = nodes.Add(info.ToString());
+            info.theTreeNode.Tag = info;
+            info.FirstAnalyze();
+            for (ChainElement child = chained.firstChild; child != null; child = child.next)
+                AddNode(info.theTreeNode.Nodes, child);
+        }
+
+        /// <summary>
+        /// Shows the analysis and the XPath of the selected element, and puts its simple path into the line box.
+        /// </summary>
+        private void ShowElement(object sender, TreeViewEventArgs e)
+        {
+            detailBox.Text = ((MyElementInfo)e.Node.Tag).DeepAnalyze().Replace("\n", "\r\n") + "\r\n\r\nXPath: " + PathOf(e.Node, true);
+            lineBox.Text = PathOf(e.Node, false);
+        }
+
+        /// <summary>
+        /// The levels from the top window down to the node, joined, with the extra '/' that searches from the desktop.
+        /// </summary>
+        internal static string PathOf(TreeNode node, bool isXPath)
+        {
+            string path = "";
+            for (; node != null; node = node.Parent)
+            {
+                MyElementInfo level = (MyElementInfo)node.Tag;
+                path = (isXPath ? level.GetXPath() : level.GetSimplePath(node.Parent == null)) + path;
+            }
+            return "/" + path;
         }
 
         /// <summary>
