@@ -225,7 +225,7 @@ namespace BizRunner
                         else w.W("The element could not be focused.");
                         break;
                     case USERACTION.TopMost:
-                        SetWindowPos((IntPtr)currElement.Current.NativeWindowHandle, HWND_TOPMOST, 0, 0, 0, 0, 0);
+                        SetWindowPos((IntPtr)currElement.Current.NativeWindowHandle, HWND_TOPMOST, 0, 0, 0, 0, SWP_NOMOVE | SWP_NOSIZE);
                         break;
 
                     case USERACTION.CutElement:
@@ -320,6 +320,8 @@ namespace BizRunner
         private const int HWND_BOTTOM = 1;
         private const int HWND_TOPMOST = -1;
         private const int HWND_NOTOPMOST = -2;
+        private const uint SWP_NOSIZE = 0x0001;
+        private const uint SWP_NOMOVE = 0x0002;
 
         //SHow only the opening windows and all the children of the desktop
         public static void ListAllWindows()
