@@ -1,6 +1,5 @@
 // Stand-in for Windows UI Automation (System.Windows.Automation): the control patterns, each
 // available on the Windows Forms controls that have its behaviour, and doing its work on them.
-using System.Linq;
 using System.Windows.Automation.Text;
 using System.Windows.Forms;
 
