@@ -301,10 +301,14 @@ namespace Tests
     {
       Run("//^'Target'");
       window.actionBox.SelectedItem = USERACTION.Move;
-      window.valueBox.Text = "30,40";
+      window.valueBox.Text = "0,40";
       window.doButton.PerformClick();
-      Assert.Equal(new Point(30, 40), form.Location);
+      Assert.Equal(new Point(0, 40), form.Location);
       Assert.StartsWith("Move done.", window.resultBox.Text);
+      window.actionBox.SelectedItem = USERACTION.SetState;
+      window.valueBox.Text = "Sideways";
+      window.doButton.PerformClick();
+      Assert.StartsWith("SetState failed.", window.resultBox.Text);
       Run("//^'Target'/&grid");
       window.actionBox.SelectedItem = USERACTION.GetItem;
       window.valueBox.Text = "0,1";

@@ -116,6 +116,8 @@ namespace Tests
       Assert.Equal("Error in parsing the BizPath.", window.statusLabel.Text);
       Run("//^'Target'/button#9/button");
       Assert.Equal("Error in parsing the BizPath.", window.statusLabel.Text);
+      Run("//^'Target'/button^'OK");
+      Assert.Equal("Error in parsing the BizPath.", window.statusLabel.Text);
       Run("//^'Nowhere'");
       Assert.Null(BizElement.currentElement);
       Assert.Equal(false, BizVar.SS.value);

@@ -120,10 +120,10 @@ namespace Tests
       Assert.Equal(0.25f, BizLib.ParserFloat("25%"));
       Assert.Equal(-0.5f, BizLib.ParserFloat("-50%"));
       Assert.Equal(0f, BizLib.ParserFloat("none"));
-      Assert.Equal(new List<int> { 10, 20 }, BizLib.ParserInts("10,20"));
+      Assert.Equal(new List<int> { 0, 20 }, BizLib.ParserInts("0,20"));
       var ints = new List<int>();
-      BizLib.ParserInts("x3 y4", ints);
-      Assert.Equal(new List<int> { 3, 4 }, ints);
+      BizLib.ParserInts("x3, y0", ints);
+      Assert.Equal(new List<int> { 3, 0 }, ints);
 
       Assert.True(BizLib.WithNoPath("a.txt"));
       Assert.False(BizLib.WithNoPath("a\\b.txt"));

@@ -120,6 +120,7 @@ namespace BizRunner
 					currentChar = theLine[cursor];
 				}
 				TakeAction((ACTION)stateTable.getAction(currentState, 0), '\0');
+				if (inError) MainWindow.theForm.changeTheStatus("Error in parsing the BizPath.");
 			}
 			catch (ThreadAbortException)
 			{

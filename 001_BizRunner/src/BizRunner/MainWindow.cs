@@ -151,9 +151,17 @@ namespace BizRunner
         private void DoAction(object sender, EventArgs e)
         {
             USERACTION theAction = (USERACTION)actionBox.SelectedItem;
-            TypeValue(theAction, valueBox.Text);
             BizVar.SS.value = null;
-            bool done = UserAction.TakeUserActionW(theAction);
+            bool done = false;
+            try
+            {
+                TypeValue(theAction, valueBox.Text);
+                done = UserAction.TakeUserActionW(theAction);
+            }
+            catch (Exception exp)
+            {
+                w.W("The value '" + valueBox.Text + "' can not be read for " + theAction + ": " + exp.Message);
+            }
             resultBox.Text = theAction + (done ? " done." : " failed.") + "\r\n" + Show(BizVar.SS.value);
         }
 

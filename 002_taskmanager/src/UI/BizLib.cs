@@ -259,20 +259,25 @@ namespace SysaZo
     static public void ParserInts(string str, List<int> result)
     {
       int tempInt = 0;
+      bool hasDigits = false;
       foreach (var cc in str)
       {
         if (!char.IsDigit(cc))
         {
-          if (tempInt != 0)
+          if (hasDigits)
           {
             result.Add(tempInt);
             tempInt = 0;
+            hasDigits = false;
           }
         }
         else 
+        {
+          hasDigits = true;
           tempInt = tempInt * 10 + cc - '0';
+        }
       }
-      if (tempInt != 0)
+      if (hasDigits)
         result.Add(tempInt);
     }
 
@@ -280,20 +285,25 @@ namespace SysaZo
     {
       List<int> result = new List<int>(10);
       int tempInt = 0;
+      bool hasDigits = false;
       foreach (var cc in str)
       {
         if (!char.IsDigit(cc))
         {
-          if (tempInt != 0)
+          if (hasDigits)
           {
             result.Add(tempInt);
             tempInt = 0;
+            hasDigits = false;
           }
         }
         else
+        {
+          hasDigits = true;
           tempInt = tempInt * 10 + cc - '0';
+        }
       }
-      if (tempInt != 0)
+      if (hasDigits)
         result.Add(tempInt);
 
       return result;
