@@ -258,27 +258,7 @@ namespace SysaZo
     }
     static public void ParserInts(string str, List<int> result)
     {
-      int tempInt = 0;
-      bool hasDigits = false;
-      foreach (var cc in str)
-      {
-        if (!char.IsDigit(cc))
-        {
-          if (hasDigits)
-          {
-            result.Add(tempInt);
-            tempInt = 0;
-            hasDigits = false;
-          }
-        }
-        else 
-        {
-          hasDigits = true;
-          tempInt = tempInt * 10 + cc - '0';
-        }
-      }
-      if (hasDigits)
-        result.Add(tempInt);
+      result.AddRange(ParserInts(str));
     }
 
     static public List<int> ParserInts(string str)
