@@ -79,6 +79,7 @@ namespace Tests
     {
       Assert.True(Act("//^'Target'/&radio2", USERACTION.Select));
       Assert.True(radio2.Checked);
+      Assert.True(BizElement.isSelected(BizElement.currentElement));
       Assert.True(Act("//^'Target'/&radio1", USERACTION.AddToSelection));
       Assert.True(radio1.Checked);
       Assert.False(radio2.Checked);
@@ -138,6 +139,11 @@ namespace Tests
       Assert.Equal(7, track.Value);
       Assert.True(Act("//^'Target'/&progress", USERACTION.SetValueRange, "80"));
       Assert.Equal(30, progress.Value);
+      Run("//^'Target'/&track");
+      MainWindow.TypeValue(USERACTION.SetValueRange, "");
+      BizVar.dVars[1].value = 4.0;
+      Assert.True(UserAction.TakeUserActionW(USERACTION.SetValueRange));
+      Assert.Equal(4, track.Value);
       Assert.True(Act("//^'Target'/&edit", USERACTION.SetValue, "hello"));
       Assert.Equal("hello", edit.Text);
       Assert.True(Act("//^'Target'/&scroller/&far", USERACTION.SetDock, "fill"));
@@ -188,7 +194,7 @@ namespace Tests
       Assert.True(Act("//^'Target'/&edit", USERACTION.SetFocus));
       Assert.True(edit.Focused);
       Assert.True(BizElement.isFocused(BizElement.currentElement));
-      Assert.True(BizElement.isSelected(BizElement.currentElement));
+      Assert.False(BizElement.isSelected(BizElement.currentElement));
     }
 
     [Fact]

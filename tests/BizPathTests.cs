@@ -72,6 +72,20 @@ namespace Tests
     }
 
     [Fact]
+    public void SearchesAfterOneMatchOrFromAGroupKeepToTheirLevel()
+    {
+      var deep2 = new Button { Name = "deep2Button", Text = "Deep2" };
+      var box = new Panel { Name = "box" };
+      var boxButton = new Button { Name = "boxButton", Text = "Box" };
+      box.Controls.Add(boxButton);
+      panel.Controls.AddRange(new Control[] { deep2, box });
+      Finds(deep2, "//^'Target'/&panel///button#2");
+      Finds(deep2, "//^'Target'/&panel///.Button#2");
+      Finds(boxButton, "//^'Target'/:*.//button");
+      Finds(boxButton, "//^'Target'/:*.//&boxButton");
+    }
+
+    [Fact]
     public void StartsFromTopFocusAndParent()
     {
       Finds(ok, "//^'Target'/button^'OK'");

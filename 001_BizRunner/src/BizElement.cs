@@ -335,7 +335,7 @@ namespace BizRunner
         {   Point theP = new Point ((double)System.Windows.Forms.Cursor.Position.X, 
                                     (double)System.Windows.Forms.Cursor.Position.Y);
             currentElement = AutomationElement.FromPoint(theP);
-            AutomationElement top = GetTopWindow(currentElement);
+            currentTopWindow = GetTopWindow(currentElement);
         }
         /// <summary>
         /// Get the top element.
@@ -344,7 +344,7 @@ namespace BizRunner
         /// <returns></returns>
         static public AutomationElement GetTopWindow(AutomationElement e)
         {   AutomationElement parent;
-            AutomationElement child = currentElement;
+            AutomationElement child = e;
             parent = walker.GetParent(child);
             while (parent != AutomationElement.RootElement && parent != null)
             {   child = parent;
@@ -594,7 +594,7 @@ namespace BizRunner
                             groupTemp = new List<AutomationElement>();
                             foreach (AutomationElement groupElement in currentElementGroup)
                             {
-                                tempCol = groupElement.FindAll(TreeScope.Children, theCondition);
+                                tempCol = groupElement.FindAll(TreeScope.Children, Condition.TrueCondition);
                                 foreach (AutomationElement element in tempCol)
                                 {   tempCol1 = element.FindAll(TreeScope.Children, theCondition);   
                                     foreach  (AutomationElement theElement1 in tempCol1)   // find the sub
@@ -634,7 +634,7 @@ namespace BizRunner
                             {   currentElement = currentSearch =tempCol[0];
                                 isSingle = true;
                             } else
-                            {
+                            {   currentElementGroup.Clear();
                                 foreach(AutomationElement last in tempCol)
                                     currentElementGroup.Add(last); 
                                 currentElement = tempCol[0]; 
@@ -771,6 +771,8 @@ namespace BizRunner
         /// <returns></returns>
         static public  bool CheckProperty(AutomationElement  e, string condStr)
         {   string[]   condPars = condStr.Split('=');
+            if  (condPars.Length < 2 || condPars[condPars.Length - 1] == "")
+                return false;
             string     theVal = condPars[1];
             if  (condPars.Length == 3)
                 theVal = condPars[2];
@@ -875,7 +877,9 @@ namespace BizRunner
         static public bool   isSelected (Object  obj)
         {
             AutomationElement  theElement = (AutomationElement)obj;
-            return (theElement.Current.HasKeyboardFocus);
+            Object thePattern;
+            return theElement.TryGetCurrentPattern(SelectionItemPattern.Pattern, out thePattern) &&
+                ((SelectionItemPattern)thePattern).Current.IsSelected;
         }
         static public string GetControlType(  Object obj)
         {   AutomationElement  theElement =(AutomationElement) obj;
@@ -1003,7 +1007,7 @@ namespace BizRunner
                     {  foundGroup = new List<AutomationElement> ();
                         foreach (AutomationElement element in currentElementGroup)
                         {
-                            tempCol = element.FindAll(TreeScope.Children, theCondition);
+                            tempCol = element.FindAll(TreeScope.Children, Condition.TrueCondition);
                             foreach (AutomationElement element1 in tempCol)
                             {   FindChildren (foundGroup,element1,def);
                             }
@@ -1050,7 +1054,8 @@ namespace BizRunner
                         {   currentElement = currentSearch = tempCol[0] ;
                             isSingle = true;
                         } else
-                        {   foreach (AutomationElement element in tempCol)
+                        {   currentElementGroup.Clear();
+                            foreach (AutomationElement element in tempCol)
                             {   currentElementGroup.Add(element);
                             }
                             currentElement = tempCol[0];
@@ -1123,8 +1128,9 @@ namespace BizRunner
                 element = walker.GetNextSibling(element);
             }
             foreach  (AutomationElement theW in maybeGroup)
-            {   WindowPattern  theWPat = theW.GetCurrentPattern(WindowPattern.Pattern) as WindowPattern;
-                theWPat.Close();
+            {   Object  theWPat;
+                if  (theW.TryGetCurrentPattern(WindowPattern.Pattern, out theWPat))
+                    ((WindowPattern)theWPat).Close();
             }
             return null;
 

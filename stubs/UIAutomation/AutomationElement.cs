@@ -181,6 +181,12 @@ namespace System.Windows.Automation
             return found;
         }
 
+        public bool TryGetCurrentPattern(AutomationPattern pattern, out object patternObject)
+        {
+            patternObject = pattern.create(this);
+            return patternObject != null;
+        }
+
         public AutomationPattern[] GetSupportedPatterns()
         {
             return AutomationPattern.All.Where(p => p.create(this) != null).ToArray();

@@ -250,6 +250,8 @@ namespace System.Windows.Automation
             e => e.target is RadioButton || e.target is TabPage ? new SelectionItemPattern(e) : null);
         SelectionItemPattern(AutomationElement e) : base(e) { }
 
+        public SelectionItemPatternInformation Current { get { return new SelectionItemPatternInformation(this); } }
+
         public void Select()
         {
             AddToSelection();
@@ -266,6 +268,22 @@ namespace System.Windows.Automation
         {
             if (Control is TabPage) throw new InvalidOperationException("A tab control keeps one tab selected.");
             ((RadioButton)Control).Checked = false;
+        }
+
+        public struct SelectionItemPatternInformation
+        {
+            readonly SelectionItemPattern pattern;
+            internal SelectionItemPatternInformation(SelectionItemPattern pattern) { this.pattern = pattern; }
+
+            public bool IsSelected
+            {
+                get
+                {
+                    TabPage page = pattern.Control as TabPage;
+                    if (page != null) return ((TabControl)page.Parent).SelectedTab == page;
+                    return ((RadioButton)pattern.Control).Checked;
+                }
+            }
         }
     }
 

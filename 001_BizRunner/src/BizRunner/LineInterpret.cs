@@ -23,9 +23,11 @@ namespace BizRunner
 		{
 			try
 			{
-				Stream stateStream = new FileStream(filename, FileMode.Open);
-				BinaryFormatter bf = new BinaryFormatter();
-				stateTable = (StateTable)bf.Deserialize(stateStream);
+				using (Stream stateStream = new FileStream(filename, FileMode.Open))
+				{
+					BinaryFormatter bf = new BinaryFormatter();
+					stateTable = (StateTable)bf.Deserialize(stateStream);
+				}
 				initialState = stateTable.getInitialState();
 				keywordHT = stateTable.keywordHashTable;
 				FWKeywordHT = stateTable.FWKeywordHT;

@@ -235,6 +235,8 @@ namespace BizRunner
             
             str.Append("/");
             str.Append(controlTypeStr[chainElement.cached.TypeId - 50000]);
+            if (usefulList.Count == 0)
+                return str;
             str.Append("[");
             str.Append(usefulList[0]);
             for (int i = 1; i < usefulList.Count; i++)

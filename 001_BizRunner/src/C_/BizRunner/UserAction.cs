@@ -100,7 +100,7 @@ namespace BizRunner
                         if (!rangePattern.Current.IsReadOnly)
                         {
                             if (theValue == null) theValue = BizVar.dVars[1].value;
-                            float val = (float)theValue;
+                            float val = Convert.ToSingle(theValue);
                             w.W("Set the value: " + val + "  the current: " + rangePattern.Current.Value);
 
                             rangePattern.SetValue(val);
