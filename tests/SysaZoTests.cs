@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.Serialization;
+using System.Threading.Tasks;
 using Microsoft.Win32;
 using SysaZo;
 using Xunit;
@@ -146,6 +147,8 @@ namespace Tests
       File.Delete(file);
       BizLib.DosCmd("echo ran > " + file, 0);
       Assert.Equal("ran", File.ReadAllText(file).Trim());
+      File.WriteAllText(file, new string('x', 1 << 20));
+      Assert.True(Task.Run(() => BizLib.DosCmd("cat " + file, 0)).Wait(20000), "a long output stops the command");
     }
   }
 }

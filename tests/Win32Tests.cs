@@ -80,10 +80,16 @@ namespace Tests
     [Fact]
     public void KillLaterClosesTheWindow()
     {
-      bool closed = false;
+      bool closed = false, otherClosed = false;
       form.FormClosed += (s, e) => closed = true;
-      BizLib.KillLater(form.Handle, 1);
-      Assert.True(PumpUntil(() => closed));
+      using (var other = new Form { Text = "Other" })
+      {
+        other.FormClosed += (s, e) => otherClosed = true;
+        other.Show();
+        BizLib.KillLater(form.Handle, 1);
+        BizLib.KillLater(other.Handle, 1);
+        Assert.True(PumpUntil(() => closed && otherClosed));
+      }
     }
 
     [Fact]

@@ -23,11 +23,13 @@ namespace SysaZo
     {
       try
       {
-        FileStream file = new FileStream(filename, FileMode.Append);
-        StreamWriter writer = new StreamWriter(file);
-        writer.Write(text);
-        writer.Flush();
-        writer.Close();
+        using (FileStream file = new FileStream(filename, FileMode.Append))
+        {
+          StreamWriter writer = new StreamWriter(file);
+          writer.Write(text);
+          writer.Flush();
+          writer.Close();
+        }
       }
       catch (Exception theE)
       {
@@ -41,11 +43,13 @@ namespace SysaZo
     {
       try
       {
-        FileStream file = new FileStream(filename, FileMode.Create);
-        StreamWriter writer = new StreamWriter(file);
-        writer.Write(text);
-        writer.Flush();
-        writer.Close();
+        using (FileStream file = new FileStream(filename, FileMode.Create))
+        {
+          StreamWriter writer = new StreamWriter(file);
+          writer.Write(text);
+          writer.Flush();
+          writer.Close();
+        }
       }
       catch (Exception theE)
       {
@@ -55,17 +59,13 @@ namespace SysaZo
       return true;
     }
 
-    private static IntPtr theHandleToKill;
-    private static int theTimetoWait;
     public static void KillLater(IntPtr theHandle, int timeInSecond)
     {
-      theHandleToKill = theHandle;
-      theTimetoWait = timeInSecond;
-      Thread thread = new Thread(KillIt);
+      Thread thread = new Thread(() => KillIt(theHandle, timeInSecond));
       thread.IsBackground = true;
       thread.Start();
     }
-    private static void KillIt()
+    private static void KillIt(IntPtr theHandleToKill, int theTimetoWait)
     {
       Thread.Sleep(theTimetoWait * 1000);
       SendMessage(theHandleToKill, WM_CLOSE, 0, 0);
@@ -164,14 +164,14 @@ namespace SysaZo
     {
       int i = name.Length - 1;
       char cc;
-      while (i != 0)
+      while (i >= 0)
       {
         cc = name[i];
         if (cc == '/' || cc == '\\')
           break;
         i--;
       }
-      if (i == 0)
+      if (i < 0)
         return null;
 
       return name.Substring(0, i + 1);
@@ -311,6 +311,7 @@ namespace SysaZo
         {
           if (process.Start())//开始进程   
           {
+            process.BeginOutputReadLine();
             if (seconds == 0)
             {
               process.WaitForExit();//这里无限等待进程结束   

@@ -138,11 +138,13 @@ namespace SysaZo
           buffer = "No Contents";
         else
           buffer = stringify(theT);
-        FileStream file = new FileStream(filename, FileMode.Create);
-        StreamWriter writer = new StreamWriter(file);
-        writer.Write(buffer);
-        writer.Flush();
-        writer.Close();
+        using (FileStream file = new FileStream(filename, FileMode.Create))
+        {
+          StreamWriter writer = new StreamWriter(file);
+          writer.Write(buffer);
+          writer.Flush();
+          writer.Close();
+        }
       }
       catch (Exception theE)
       {

@@ -30,8 +30,11 @@ namespace SysaZo
       {
         try
         {
-          logFile.WriteLine(str);
-          logFile.Flush();
+          lock (theLocker)
+          {
+            logFile.WriteLine(str);
+            logFile.Flush();
+          }
         }
         catch (Exception)
         { }
@@ -54,6 +57,7 @@ namespace SysaZo
         }
         catch (Exception)
         {
+          flag = 0;
           return;
         }
       }
