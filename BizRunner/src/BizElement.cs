@@ -91,29 +91,29 @@ namespace BizRunner
         /// </summary>
         static  public  void  LeaveRoundBracket()
         {
-            Condition  theAndCondition = null;
+            Condition  bracketCondition = null;
             if (currentConditionT.expecting == EXPECTING.Left)
             { w.W("Nothing inside bracket. ");
-                theAndCondition = Condition.TrueCondition;     // good for nothing!
+                bracketCondition = Condition.TrueCondition;     // good for nothing!
             }
             else if (currentConditionT.expecting == EXPECTING.Middle)
             { w.W("Vacant '!' condition.");
-                theAndCondition = Condition.FalseCondition;    // nonsense.
+                bracketCondition = Condition.FalseCondition;    // nonsense.
             }
             else if (currentConditionT.expecting == EXPECTING.Right)
             {
-                theAndCondition = currentConditionT.leftCondition;   // a single condition.
+                bracketCondition = currentConditionT.leftCondition;   // a single condition.
             }
             else if (currentConditionT.expecting == EXPECTING.OK)
             {
-                theAndCondition = currentConditionT.theCondition;    // almost such condition.
+                bracketCondition = currentConditionT.theCondition;    // almost such condition.
             }
             if (currentConditionT.parent == null)  // paranthesis complete
-            { currentConditionT.theCondition = theAndCondition;
+            { currentConditionT.theCondition = bracketCondition;
             }
             else 
             { currentConditionT = currentConditionT.parent;
-                RackCondition(theAndCondition);
+                RackCondition(bracketCondition);
             }
         }
         /// <summary>
@@ -194,38 +194,38 @@ namespace BizRunner
         /// </summary>
         static  private  Condition  BuildBaseCondition(VALUETYPE theType, Object  theValue)
         {
-            Condition  name;
+            Condition  baseCondition;
             if     (currentAttribute!= null && currentAttribute.type == KEYWORDTYPE.AttributeProperty)
             { 
-                name = null;
+                baseCondition = null;
                 switch  (theType)
                 {
                     case VALUETYPE.STRINGB:
-                        name = new PropertyCondition(AutomationProperty.LookupById(currentAttribute.Id), ((StringBuilder)theValue).ToString(), PropertyConditionFlags.IgnoreCase);
+                        baseCondition = new PropertyCondition(AutomationProperty.LookupById(currentAttribute.Id), ((StringBuilder)theValue).ToString(), PropertyConditionFlags.IgnoreCase);
                         break;
                     case VALUETYPE.BOOL:
-                        name = new PropertyCondition(AutomationProperty.LookupById(currentAttribute.Id), (bool)theValue);
+                        baseCondition = new PropertyCondition(AutomationProperty.LookupById(currentAttribute.Id), (bool)theValue);
                         break;
                     case VALUETYPE.FLOAT:
-                        name = new PropertyCondition(AutomationProperty.LookupById(currentAttribute.Id), (float)theValue);
+                        baseCondition = new PropertyCondition(AutomationProperty.LookupById(currentAttribute.Id), (float)theValue);
                         break;
                     case VALUETYPE.INT:
-                        name = new PropertyCondition(AutomationProperty.LookupById(currentAttribute.Id), (int)theValue);
+                        baseCondition = new PropertyCondition(AutomationProperty.LookupById(currentAttribute.Id), (int)theValue);
                         break;
                     case VALUETYPE.STRING:
-                        name = new PropertyCondition(AutomationProperty.LookupById(currentAttribute.Id), (string)theValue, PropertyConditionFlags.IgnoreCase);
+                        baseCondition = new PropertyCondition(AutomationProperty.LookupById(currentAttribute.Id), (string)theValue, PropertyConditionFlags.IgnoreCase);
                         break;
                }
                 if (theOperator == OPERATOR.NotEqual)
                 {
-                    name = new NotCondition(name);
+                    baseCondition = new NotCondition(baseCondition);
                 }
-                if (name == null)
+                if (baseCondition == null)
                 {
                    w.W("Fail to build the Condition. ");
                    LineInterpret.ErrorLog(null);
                 }
-                return name;
+                return baseCondition;
             } else
             {   LineInterpret.ErrorLog("Wrong attribute. ");
                 return Condition.TrueCondition;
@@ -519,7 +519,7 @@ namespace BizRunner
                         }
                         else // for clement list
                         {
-                            List<AutomationElement> bigTempB = new List<AutomationElement>();
+                            List<AutomationElement> foundGroup = new List<AutomationElement>();
                             foreach (AutomationElement element in currentElementGroup)
                             {
                                 tempCol = element.FindAll(TreeScope.Children, theCondition);
@@ -530,13 +530,13 @@ namespace BizRunner
                                 }
                                 foreach (AutomationElement theElement1 in tempCol)   // find the sub
                                 {
-                                    bigTempB.Add(theElement1);
+                                    foundGroup.Add(theElement1);
                                 }
                             }
 
                             currentElementGroup.Clear();
 
-                            col_count = bigTempB.Count;
+                            col_count = foundGroup.Count;
                             if (col_count == 0)
                             {
                                 throw ElementNotFound.instance;
@@ -547,13 +547,13 @@ namespace BizRunner
                             if (col_count == 1)
                             {
                                 isSingle = true;
-                                currentSearch = currentElement = bigTempB[0];
+                                currentSearch = currentElement = foundGroup[0];
                             }
                             else
                             {
                                 isSingle = false;
-                                currentElement = bigTempB[0];
-                                currentElementGroup = bigTempB;
+                                currentElement = foundGroup[0];
+                                currentElementGroup = foundGroup;
 
                             }
                         }
@@ -715,8 +715,8 @@ namespace BizRunner
             } else
             {   List<AutomationElement> groupTemp = currentElementGroup;
                 currentElementGroup = new List<AutomationElement>();
-                foreach  (AutomationElement corrent_element in groupTemp)
-                {   tempCol = corrent_element.FindAll(TreeScope.Children, Condition.TrueCondition);
+                foreach  (AutomationElement groupElement in groupTemp)
+                {   tempCol = groupElement.FindAll(TreeScope.Children, Condition.TrueCondition);
                     foreach (AutomationElement element in tempCol)
                     {   // find the sub
                         currentElementGroup.Add(element);
@@ -751,13 +751,13 @@ namespace BizRunner
             {   LineInterpret.ErrorLog("No such property name: " + attrStr);
                 return null;
             }
-            Keyword attribure = (Keyword) LineInterpret.keywordHT[key];
-            if  (attribure.type != KEYWORDTYPE.AttributeProperty)
+            Keyword attribute = (Keyword) LineInterpret.keywordHT[key];
+            if  (attribute.type != KEYWORDTYPE.AttributeProperty)
             {   LineInterpret.ErrorLog("It is not a  property name: " + attrStr);
                 return null;
             }
             try
-            {Object   res = e.GetCurrentPropertyValue(AutomationProperty.LookupById(attribure.Id));
+            {Object   res = e.GetCurrentPropertyValue(AutomationProperty.LookupById(attribute.Id));
                 return  res;
             } catch (Exception )
             {   return null;
@@ -1107,13 +1107,13 @@ namespace BizRunner
         {   //  semantic is two value
             string firstValue =null;   // name 
             string secondValue = null;   //    class
-            int theColon;
+            int theComma;
             if  (theLine[cursor] =='.')
             {   cursor = cursor + 1;
-                theColon = theLine.IndexOf(',' , cursor);
-                if  (theColon != -1)
-                {   secondValue = theLine.Substring(cursor, theColon - cursor);
-                    firstValue = theLine.Substring(theColon + 1, theLength - theColon - 2);
+                theComma = theLine.IndexOf(',' , cursor);
+                if  (theComma != -1)
+                {   secondValue = theLine.Substring(cursor, theComma - cursor);
+                    firstValue = theLine.Substring(theComma + 1, theLength - theComma - 2);
                 }else
                     secondValue = theLine.Substring(cursor, theLength - cursor - 1);
             } else

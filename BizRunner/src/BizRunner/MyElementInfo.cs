@@ -15,7 +15,7 @@ namespace BizRunner
 
         public int confirm = 0; //2 name, 1 classname, 4 automationid Those is getted directly from "cached" property. Not UIA serch.
         public bool isUniqueInSibling = false; // get from the algorithm
-        public bool isUniqueInDecendant = false; // get from the algorithm
+        public bool isUniqueInDescendant = false; // get from the algorithm
         public bool? isNameToChange = null; // You can change it, only when the name is not able to use to confirm.
         public bool? usingThisLayer = null;
         public String searchStr = null;

@@ -16,17 +16,17 @@ namespace BizRunner
 		{
 			string dir = (string)BizLib.GetRegistryValue("BizRunnerDir");
 			if (dir != null) installDir = dir;
-			string tathFile = Directory.GetCurrentDirectory()+"\\theautomaton.ser";
-			if (!File.Exists(tathFile))
+			string automatonFile = Directory.GetCurrentDirectory()+"\\theautomaton.ser";
+			if (!File.Exists(automatonFile))
 			{
-				tathFile = installDir+"\\bizrunner\\theautomaton.ser";
-				if (!File.Exists(tathFile))
+				automatonFile = installDir+"\\bizrunner\\theautomaton.ser";
+				if (!File.Exists(automatonFile))
 				{
 					MessageBox.Show("Could not find the automaton file.");
 					return ;
 				}
 			}
-			LineInterpret.InitializeAutomaton(tathFile);
+			LineInterpret.InitializeAutomaton(automatonFile);
             ByUIA.Startup();
 			MainWindow newForm = new MainWindow();
 			newForm.ShowDialog();

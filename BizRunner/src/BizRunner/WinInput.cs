@@ -17,7 +17,7 @@ namespace BizRunner
         private const uint MOUSE_ABSOLUTE = 0x8000;
 
         [DllImport("user32.dll")]
-        private static extern uint SendInput(uint nInputs, IN[] pInputs, int cbSize);
+        private static extern uint SendInput(uint nInputs, INPUT[] pInputs, int cbSize);
 
         public static void MouseClick(double x, double y)
         {
@@ -40,7 +40,7 @@ namespace BizRunner
         private static uint SendMouse(double x, double y, params uint[] buttons)
         {
             Rectangle theScreen = Screen.PrimaryScreen.Bounds;
-            IN[] inputs = new IN[buttons.Length + 1];
+            INPUT[] inputs = new INPUT[buttons.Length + 1];
             inputs[0].Type = (uint)InputType.Mouse;
             inputs[0].Data.Mouse.X = (int)(x * 65535 / (theScreen.Width - 1));
             inputs[0].Data.Mouse.Y = (int)(y * 65535 / (theScreen.Height - 1));
@@ -50,7 +50,7 @@ namespace BizRunner
                 inputs[i + 1].Type = (uint)InputType.Mouse;
                 inputs[i + 1].Data.Mouse.Flags = buttons[i];
             }
-            return SendInput((uint)inputs.Length, inputs, Marshal.SizeOf(typeof(IN)));
+            return SendInput((uint)inputs.Length, inputs, Marshal.SizeOf(typeof(INPUT)));
         }
     }
 }

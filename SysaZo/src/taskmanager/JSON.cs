@@ -111,19 +111,19 @@ namespace SysaZo
       }
     }
 
-    public static T LoadFromStr<T>(string reader)
+    public static T LoadFromStr<T>(string jsonString)
     {
       try
       {
-        if (reader.StartsWith("No"))
+        if (jsonString.StartsWith("No"))
           return default(T);
 
-        T theT = parse<T>(reader);
+        T theT = parse<T>(jsonString);
         return theT;
       }
       catch (Exception theE)
       {
-        Logger.Write("When load from the string:" + reader + "\n\r Error detail:" + theE);
+        Logger.Write("When load from the string:" + jsonString + "\n\r Error detail:" + theE);
         return default(T);
       }
     }

@@ -210,13 +210,13 @@ namespace BizRunner
         public ushort ParamH;
     }
     [StructLayout(LayoutKind.Sequential)]
-    internal struct IN
+    internal struct INPUT
     {
         public uint Type;
         public MOUSEKEYBDHARDWAREINPUT Data;
     }
     /// <summary>
-    /// The input of one IN: a mouse, keyboard or hardware input at the same place.
+    /// The input of one INPUT: a mouse, keyboard or hardware input at the same place.
     /// </summary>
     [StructLayout(LayoutKind.Explicit)]
     internal struct MOUSEKEYBDHARDWAREINPUT
