@@ -332,8 +332,8 @@ namespace BizRunner
         /// There is only the document can get element from point.
         /// </summary>
         static  public void  GetPoint()
-        {   Point theP = new Point ((double)System.Windows.Forms.Cursor.Position.X, 
-                                    (double)System.Windows.Forms.Cursor.Position.Y);
+        {   Point theP = new Point (System.Windows.Forms.Cursor.Position.X, 
+                                    System.Windows.Forms.Cursor.Position.Y);
             currentElement = AutomationElement.FromPoint(theP);
             currentTopWindow = GetTopWindow(currentElement);
         }
@@ -460,10 +460,9 @@ namespace BizRunner
                 //yet never find
                 throw ElementNotFound.instance;
                 }
-                AutomationElement  tempW = theWin;
-                currentSearch = tempW;
-                currentTopWindow = tempW;
-                currentElement = tempW;
+                currentSearch = theWin;
+                currentTopWindow = theWin;
+                currentElement = theWin;
                 isSingle = true;
                 
             } else
@@ -473,8 +472,7 @@ namespace BizRunner
                 // support "controlTypeCondition" here 
                 if (controlTypeCondition != Condition.TrueCondition)
                 {
-                    Condition[] theConditionArray = { theCondition, controlTypeCondition };
-                    theCondition = new AndCondition(theConditionArray);
+                    theCondition = new AndCondition(theCondition, controlTypeCondition);
                     controlTypeCondition = Condition.TrueCondition;
 
                 }
@@ -757,8 +755,7 @@ namespace BizRunner
                 return null;
             }
             try
-            {Object   res = e.GetCurrentPropertyValue(AutomationProperty.LookupById(attribute.Id));
-                return  res;
+            {   return e.GetCurrentPropertyValue(AutomationProperty.LookupById(attribute.Id));
             } catch (Exception )
             {   return null;
             }
@@ -839,7 +836,7 @@ namespace BizRunner
                 w.W("No element after filtering");
             }
             else 
-            {   currentElement =(AutomationElement)group[0];
+            {   currentElement = group[0];
                 if  (count > 1) 
                     w.W("Warning: there are more than one when filtering the element group");
             }
@@ -927,10 +924,9 @@ namespace BizRunner
                 }
                 if (tempE == null)
                     throw ElementNotFound.instance; 
-                AutomationElement  temp = tempE;
-                currentTopWindow = temp ;
-                currentSearch = temp;
-                currentElement = temp;
+                currentTopWindow = tempE;
+                currentSearch = tempE;
+                currentElement = tempE;
                 isSingle = true; 
                 return errLine;
             } 
@@ -1032,16 +1028,13 @@ namespace BizRunner
                 default:
                     theCondition = controlTypeCondition;   // default is true here.
                     if (def[1] != null)  
-                    {   Condition[] tempCo1 = { theCondition,new PropertyCondition (AutomationElement.NameProperty,def[1],PropertyConditionFlags.IgnoreCase ) };
-                        theCondition = new AndCondition (tempCo1);
+                    {   theCondition = new AndCondition (theCondition,new PropertyCondition (AutomationElement.NameProperty,def[1],PropertyConditionFlags.IgnoreCase ));
                     }
                     if (def[2] != null)
-                    {   Condition[] tempCo1 = new Condition[2] { theCondition,new PropertyCondition (AutomationElement.AutomationIdProperty,def[2],PropertyConditionFlags.IgnoreCase ) };
-                        theCondition = new AndCondition (tempCo1);
+                    {   theCondition = new AndCondition (theCondition,new PropertyCondition (AutomationElement.AutomationIdProperty,def[2],PropertyConditionFlags.IgnoreCase ));
                     }
                     if (def[3] != null)
-                    {   Condition[] tempCo1 = new Condition[2] { theCondition,new PropertyCondition (AutomationElement.ClassNameProperty,def[3],PropertyConditionFlags.IgnoreCase ) };
-                        theCondition = new AndCondition (tempCo1);
+                    {   theCondition = new AndCondition (theCondition,new PropertyCondition (AutomationElement.ClassNameProperty,def[3],PropertyConditionFlags.IgnoreCase ));
 
                     }
                     if  (isSingle)

@@ -97,7 +97,7 @@ namespace BizRunner
 			isElementSpace = false;
 			try
 			{
-				while (currentChar != (char)0x0)
+				while (currentChar != '\0')
 				{
 					ACTION action = (ACTION)stateTable.getAction(currentState, currentChar);
 					TakeAction(action, currentChar);
@@ -371,7 +371,7 @@ namespace BizRunner
 				case ACTION.DigitalInside:
 					if (isFloat)
 					{
-						theFloatValue += (float)(theChar - '0') / (float)theDecimal;
+						theFloatValue += (float)(theChar - '0') / theDecimal;
 						theDecimal *= 10;
 					}
 					else
@@ -684,7 +684,7 @@ namespace BizRunner
 		{
 			if (theChar < 0x80)
 			{
-				return (toNoSlash[(int)theChar]);
+				return (toNoSlash[theChar]);
 			}
 			else
 				return theChar;
@@ -693,7 +693,7 @@ namespace BizRunner
 		{
 			if (theChar < 0x80)
 			{
-				char tmpChar = toWithSlash[(int)theChar];
+				char tmpChar = toWithSlash[theChar];
 				if (tmpChar == '\0') return theChar;
 				else return tmpChar;
 			}
@@ -707,7 +707,7 @@ namespace BizRunner
 				char tmpChar;
 				if (str[i] < 0x80)
 				{
-					tmpChar = toWithSlash[(int)str[i]];
+					tmpChar = toWithSlash[str[i]];
 					if (tmpChar != '\0')
 					{
 						ret.Append('\\').Append(tmpChar);
@@ -731,7 +731,7 @@ namespace BizRunner
 					char c = str[i];
 					if (c < 0x80)
 					{
-						ret.Append(toNoSlash[(int)c]);
+						ret.Append(toNoSlash[c]);
 					}
 					else
 					{

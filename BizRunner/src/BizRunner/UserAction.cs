@@ -290,11 +290,9 @@ namespace BizRunner
             try
             {
                 AutomationElement element = TW.GetFirstChild(myElement);
-                int Count = 0;
 
                 while (element != null)
                 {
-                    Count++;
                     sb.Append(element.Current.Name + "\n");
                     tbList.Add(new object[] { element.Current.Name });
                     element = TW.GetNextSibling(element);

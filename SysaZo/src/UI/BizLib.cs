@@ -133,10 +133,9 @@ namespace SysaZo
     static public bool WithNoPath(string name)
     {
       char cc;
-      string str = name;
-      for (int i = 0; i < str.Length; i++)
+      for (int i = 0; i < name.Length; i++)
       {
-        cc = str[i];
+        cc = name[i];
         if (cc == '/' || cc == '\\')
           return false;
       }

@@ -69,8 +69,7 @@ namespace SysaZo
         }
         if (json.StartsWith("No", StringComparison.Ordinal))
           return default(T);
-        T theT = parse<T>(json);
-        return theT;
+        return parse<T>(json);
       }
       catch (Exception theE)
       {
@@ -101,8 +100,7 @@ namespace SysaZo
         }
         if (json.StartsWith("No"))
           return default(T);
-        T theT = parse<T>(RemoveComment(json));
-        return theT;
+        return parse<T>(RemoveComment(json));
       }
       catch (Exception theE)
       {
@@ -118,8 +116,7 @@ namespace SysaZo
         if (jsonString.StartsWith("No"))
           return default(T);
 
-        T theT = parse<T>(jsonString);
-        return theT;
+        return parse<T>(jsonString);
       }
       catch (Exception theE)
       {
